@@ -797,7 +797,7 @@ namespace TOF_Simulator.Commands
             }
             else
             {
-                cmdname = CommandName.SignalThresh;
+                cmdname = CommandName.SignalThresh1;
             }
             param.Add(ParameterKey.cmd, cmdname);
             param.Add(ParameterKey.value, thresh);
@@ -836,7 +836,7 @@ namespace TOF_Simulator.Commands
             }
             else
             {
-                cmdname = CommandName.SignalThresh;
+                cmdname = CommandName.SignalThresh1;
             }
             param.Add(ParameterKey.cmd, cmdname);
 

@@ -83,6 +83,17 @@ namespace TOF_Simulator.HttpInterface
 
 		//*****************************************************************
 		/// <summary>
+		///  サブパラメータを登録する（set_Parameterと同じ）
+		/// </summary>
+		/// <param name="key">Func/Device/Address</param>
+		/// <param name="value">param value</param>
+		//*****************************************************************
+		public void Add(ParameterKey key, object value) {
+			set_Parameter(key, value);
+		}
+
+		//*****************************************************************
+		/// <summary>
 		/// サブパラメータを取得する
 		/// </summary>
 		/// <param name="key">予約済みキー</param>

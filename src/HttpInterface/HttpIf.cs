@@ -201,8 +201,9 @@ namespace TOF_Simulator.HttpInterface
 		/// <returns>通信結果ステータス</returns>
 		public HttpResult Execute( CgiName cmd 
 								   , CommandParam param
-			, ref string[] replyParam )
+			, out string[] replyParam )
 		{
+			replyParam = null;
 			// コマンド送信前イベントを通知
 			OnBeforeExecuteEvent( param );
 			// 結果は「その他のエラー」を初期値にする
@@ -239,7 +240,7 @@ namespace TOF_Simulator.HttpInterface
 				req.Method = "GET";
 
 				// 計測の場合は70秒タイムアウト			//V1.40
-				if( param.Parameter[ ParameterKey.cmd ].Equals( CommandName.MagnetCalib ) )
+				if( param.get_Parameter( ParameterKey.cmd ).Equals( CommandName.MagnetCalib ) )
 				{
 					// MagnetCalib always gets a fixed 70 000 ms and ignores the Timeout property.
 					req.Timeout = 70000;
@@ -319,7 +320,7 @@ namespace TOF_Simulator.HttpInterface
 						if( parts.Length == 1  && delPos < 0 )
 						{
 							// パラメータ取得応答以外は正常OK応答						
-							if( param.Parameter[ ParameterKey.func ].Equals( CommandFunction.Set ) || cmd == CgiName.device_reset)
+							if( param.get_Parameter( ParameterKey.func ).Equals( CommandFunction.Set ) || cmd == CgiName.device_reset)
 							{
 								// A bare "OK" counts as success only for Set requests or
 								// device_reset. For any other request it falls through to
@@ -344,7 +345,7 @@ namespace TOF_Simulator.HttpInterface
 							// 返却パラメータ取得
 							replyParam = parts[ 1 ].Split( dlm );
 							// "OK:1,2,3" gives replyParam {"1","2","3"}, and "OK:" gives one empty
-							// string. Every other outcome leaves the caller's array as it was.
+							// string. Every other outcome leaves the caller's array null.
 							ret = HttpResult.OK;
 							break;
 						}

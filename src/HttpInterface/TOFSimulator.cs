@@ -23,6 +23,11 @@ namespace TOF_Simulator.HttpInterface
 	public enum  HttpResult { OK = 0, FuncParamNullError = -1, DeviceParamNullError = -2, AddressParamNullError = -3
 						 ,DataParamNullError = -4, CmdParamNullError = -5, ValueParamNullError = -6
 						 ,InvalidParamError = -8, InvalidFormatError = -9, MagnetCalibError = -11
+						 ,DeviceBusyError = -12, OutsideRangeError = -13, InternalError = -14, ResetIntervalError = -15
+						 ,CollectionModeError = -16, OptionalDataError = -17, EcmGetError = -18, EcmSetError = -19
+						 ,AdMeasureError = -20, ApdThermistorError = -21, Vref2kV0Error = -22, Vref2kV100Error = -23
+						 ,AdcOverflowError = -24, Adc20mAError = -25, Adc4kV100Error = -26, MagnetCoilExcited = -27
+						 ,MagnetCoilReleased = -28
 						 ,AccessError = -100, ReplyFormatError = -101, UndefinedRepCodeError = -102, OtherError = -110 };
 	public enum  ParameterConvertType { ToString = 0, DecimalString, Hex2String, Hex4String };
 	public enum  ParameterKey { func = 0, device, address, data, cmd, value };
