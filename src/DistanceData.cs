@@ -277,6 +277,7 @@ namespace TOF_Simulator
 				
 					if( recv_data == DistanceData.DownScaleMode.DownScaleModeUnkown)
 					{
+						NkApi.SData = false;
 						throw new System.ArgumentException("入力データサイズが既定ではありません");
 					}
 
@@ -325,6 +326,7 @@ namespace TOF_Simulator
 						case DataType.DataTypeIr:
 							break;
 						default:
+							NkApi.SData = false;
 							throw new System.InvalidOperationException("DataTypeがUnknown時以外は未考慮");
 					}
 					
@@ -350,6 +352,7 @@ namespace TOF_Simulator
 			else
 			{
 				// Reached when the length is zero or greater than the array actually passed in.
+				NkApi.SData = false;
 				throw new System.ArgumentException("距離データ数は1以上かつdata長以下を指定して下さい");
 			}
 		}
@@ -824,6 +827,7 @@ namespace TOF_Simulator
 			// The header spans bytes 0..639, so shorter input is rejected.
 			if (data.Length < WidthMax)
 			{
+				NkApi.SData = false;
 				throw new System.ArgumentException("距離データは1以上を指定して下さい");
 			}
 
@@ -865,7 +869,7 @@ namespace TOF_Simulator
 		//*****************************************************************
 		private void Initialize(DataType mode, OutputMode output)
 		{
-			if (_mode == DataType.DataTypeUnknown)
+			if (mode == DataType.DataTypeUnknown)
 			{
 				throw new ArgumentOutOfRangeException("コンストラクタの引数として指定しないでください");
 			}
@@ -913,7 +917,7 @@ namespace TOF_Simulator
 		//*****************************************************************
 		private void Initialize(DataType mode)
 		{
-			if (_mode == DataType.DataTypeUnknown)
+			if (mode == DataType.DataTypeUnknown)
 			{
 				throw new ArgumentOutOfRangeException("コンストラクタの引数として指定しないでください");
 			}
@@ -924,8 +928,8 @@ namespace TOF_Simulator
 			// supply them, as the copy constructor does.
 			_distanceData = new Byte[_height + WidthMax/WidthMax, _width];
 
-			// Only Depth gets three colour channels here. Motion and Background get one.
-			if (_mode == DataType.DataTypeDepth)
+			// Depth, Motion and Background get three colour channels here, as in GetImage.
+			if (_mode == DataType.DataTypeDepth || _mode == DataType.DataTypeMotion || _mode == DataType.DataTypeBackground)
 			{
 				UpperThreshold = 254;
 				LowerThreshold = 0;
