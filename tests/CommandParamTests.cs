@@ -16,6 +16,12 @@ namespace TOF_Simulator.Tests
 			param[ParameterKey.address] = ParameterConvertType.Hex4String;
 
 			Assert.Equal("func=Set&device=AFE&address=0x001A&data=0xFF", param.CreateParameter("&", "="));
+
+			CommandParam decimals = new CommandParam();
+			decimals.Add(ParameterKey.value, (ushort)40000);
+			Assert.Equal("value=40000", decimals.CreateParameter("&", "="));
+			decimals.Add(ParameterKey.value, -5);
+			Assert.Equal("value=-5", decimals.CreateParameter("&", "="));
 		}
 	}
 }

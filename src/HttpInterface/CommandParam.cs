@@ -141,8 +141,8 @@ namespace TOF_Simulator.HttpInterface
 
 				case ParameterConvertType.DecimalString:
 				{
-					// Goes through Int16, so values above 32767 throw OverflowException.
-					short val = Convert.ToInt16(var);
+					// Goes through Int32, so both signed values and the full UInt16 range are sent.
+					int val = Convert.ToInt32(var);
 					key_val += val.ToString("D");
 					break;
 				}
