@@ -261,13 +261,19 @@ namespace TOF_Simulator.HttpInterface
 
 				StreamReader reader = new StreamReader( resStm, enc );
 
-				string replyStr = reader.ReadToEnd();
+				string replyStr;
+				try
+				{
+					replyStr = reader.ReadToEnd();
+				}
+				finally
+				{
+					reader.Close();
 
-				reader.Close();
+					resStm.Close();
 
-				resStm.Close();
-
-				res.Close();
+					res.Close();
+				}
 
 				req.Abort();
 				Debug.WriteLine( replyStr );									//V6.30
