@@ -255,7 +255,8 @@ namespace TOF_Simulator
 			// 排他制御開始
 			if (NkApi.SData == Flag)
 			{
-				// Waits in 1 ms steps until no other caller holds SData, then claims it. Every
+				// Waits in 1 ms steps until no other caller holds SData, then claims it through
+				// NkApi.Claim, which checks and sets it in one step. Every
 				// method that touches the buffers follows this pattern and must clear SData before
 				// it returns.
 				while (NkApi.SData == Flag)
@@ -263,7 +264,7 @@ namespace TOF_Simulator
 					NkApi.Sleep(1);
 				}
 			}
-			NkApi.SData = Flag;
+			NkApi.Claim();
 
 			// データ受信
 			if ( (length != 0) && (data.Length >= length) )
@@ -426,7 +427,7 @@ namespace TOF_Simulator
 					NkApi.Sleep(1);
 				}
 			}
-			NkApi.SData = Flag;
+			NkApi.Claim();
 
 			// RAWデータ取得
 			Int32 		rowlength = _width;
@@ -509,7 +510,7 @@ namespace TOF_Simulator
 					NkApi.Sleep(1);
 				}
 			}
-			NkApi.SData = Flag;
+			NkApi.Claim();
 			
 			switch (_mode)
 			{		
@@ -822,7 +823,7 @@ namespace TOF_Simulator
 					NkApi.Sleep(1);
 				}
 			}
-			NkApi.SData = Flag;
+			NkApi.Claim();
 
 			// The header spans bytes 0..639, so shorter input is rejected.
 			if (data.Length < WidthMax)

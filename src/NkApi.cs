@@ -19,6 +19,23 @@ namespace TOF_Simulator
 		/// </summary>
 		public static volatile int FrameFlag;
 
+		private static readonly object claimLock = new object();
+
+		/// <summary>
+		/// SDataが解放されるまで待ち、確認と設定を一度に行って取得する
+		/// </summary>
+		public static void Claim()
+		{
+			lock (claimLock)
+			{
+				while (SData)
+				{
+					Thread.Sleep(1);
+				}
+				SData = true;
+			}
+		}
+
 		/// <summary>
 		/// 指定ミリ秒待機する
 		/// </summary>
