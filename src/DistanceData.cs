@@ -250,20 +250,10 @@ namespace TOF_Simulator
 		//*****************************************************************
 		public void SetDistanceData(Byte[] data, Int32 length)
 		{
-			bool	Flag = true;
-
 			// 排他制御開始
-			if (NkApi.SData == Flag)
-			{
-				// Waits in 1 ms steps until no other caller holds SData, then claims it through
-				// NkApi.Claim, which checks and sets it in one step. Every
-				// method that touches the buffers follows this pattern and must clear SData before
-				// it returns.
-				while (NkApi.SData == Flag)
-				{
-					NkApi.Sleep(1);
-				}
-			}
+			// NkApi.Claim waits in 1 ms steps until no other caller holds SData, then checks and
+			// sets it in one step. Every method that touches the buffers follows this pattern and
+			// must clear SData before it returns.
 			NkApi.Claim();
 
 			// データ受信
@@ -419,14 +409,6 @@ namespace TOF_Simulator
 		public Byte[] GetRawData()
 		{
 			// 排他制御開始
-			bool	Flag = true;
-			if (NkApi.SData == Flag)
-			{
-				while (NkApi.SData == Flag)
-				{
-					NkApi.Sleep(1);
-				}
-			}
 			NkApi.Claim();
 
 			// RAWデータ取得
@@ -497,19 +479,11 @@ namespace TOF_Simulator
 		///*****************************************************************
 		public System.IO.StreamWriter GetCsvData(System.IO.StreamWriter sw)
 		{
-			bool	Flag = true;
 			int		iColumns = _width;
 			int		iRows	 = _height;
 			byte	iDataByte;
 
 			// 排他制御開始
-			if (NkApi.SData == Flag)
-			{
-				while (NkApi.SData == Flag)
-				{
-					NkApi.Sleep(1);
-				}
-			}
 			NkApi.Claim();
 			
 			switch (_mode)
@@ -813,16 +787,7 @@ namespace TOF_Simulator
 		//*****************************************************************
 		public void GetDistanceHeader(Byte[] data, DISTANCE_HEADER header)
 		{
-			bool	Flag = true;
-
 			// 排他制御開始
-			if (NkApi.SData == Flag)
-			{
-				while (NkApi.SData == Flag)
-				{
-					NkApi.Sleep(1);
-				}
-			}
 			NkApi.Claim();
 
 			// The header spans bytes 0..639, so shorter input is rejected.

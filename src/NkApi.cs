@@ -4,8 +4,8 @@ namespace TOF_Simulator
 {
 	/// <summary>
 	/// DistanceDataが使用する共通関数と排他制御フラグ（本プロジェクト内の実装）
-	/// The project's own helper: the lock flag around the frame buffers, the wait used while it
-	/// is held, and the flag raised after each frame is taken in.
+	/// The project's own helper: the lock flag around the frame buffers, its claim, and the flag
+	/// raised after each frame is taken in.
 	/// </summary>
 	public static class NkApi
 	{
@@ -34,15 +34,6 @@ namespace TOF_Simulator
 				}
 				SData = true;
 			}
-		}
-
-		/// <summary>
-		/// 指定ミリ秒待機する
-		/// </summary>
-		/// <param name="msec">待ち時間[ms]</param>
-		public static void Sleep(int msec)
-		{
-			Thread.Sleep(msec);
 		}
 
 		/// <summary>
