@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 
 namespace TOF_Simulator 
 {
@@ -264,16 +263,16 @@ namespace TOF_Simulator
 				// shape.
 				if(length != _distanceData.Length)
 				{
-					DownScaleMode recv_data = GetDownScaleMode(length);
+					DownScaleMode recv_scale = GetDownScaleMode(length);
 				
-					if( recv_data == DistanceData.DownScaleMode.DownScaleModeUnkown)
+					if( recv_scale == DistanceData.DownScaleMode.DownScaleModeUnkown)
 					{
 						NkApi.SData = false;
 						throw new System.ArgumentException("入力データサイズが既定ではありません");
 					}
 
 					//配列再生成
-					DownScale = recv_data;
+					DownScale = recv_scale;
 					// The leading downscale rows hold the 640-byte header, for example 4 rows *
 					// 160 = 640. Only the first height rows are filled with pixels.
 					_distanceData = new Byte[(int)_downscale + _height, _width];
@@ -295,9 +294,9 @@ namespace TOF_Simulator
 				}
 					
 				// Byte 4 is the output-mode field, the same byte GetDistanceHeader reads. A value
-				// of 2 in dual mode means two images are stacked, and only the second one is
-				// copied.
-				if((2 == data[4]) && (_output == OutputMode.OutputModeDual))
+				// of OutputModeDual (2) in dual mode means two images are stacked, and only the
+				// second one is copied.
+				if(((OutputMode)data[4] == OutputMode.OutputModeDual) && (_output == OutputMode.OutputModeDual))
 				{
 					// Example at 320x240: rows = 240 and roww = 480. Source rows 242..481 land in
 					// destination rows 0..239.
@@ -357,10 +356,9 @@ namespace TOF_Simulator
 		{
 			Int32 imgWidth = _width;
 			Int32 imgHeight = _height;
-			Int32 rowlength = _colorChannel;
 			// The buffer holds one byte per pixel per channel. _colorChannel is 3 only where
 			// Initialize selects colour output.
-			Byte[] imageData = new Byte[rowlength * imgHeight * imgWidth];
+			Byte[] imageData = new Byte[_colorChannel * imgHeight * imgWidth];
 			
 			switch (_mode)
 			{
@@ -387,7 +385,7 @@ namespace TOF_Simulator
 					{
 						for (Int32 srcx = 0; srcx < imgWidth; srcx++)
 						{
-							for (Int32 col = 0; col < rowlength; col++)
+							for (Int32 col = 0; col < _colorChannel; col++)
 							{
 								// Pixel values are bytes, so only color-map entries 0..255 are
 								// ever looked up here.
@@ -413,11 +411,10 @@ namespace TOF_Simulator
 
 			// RAWデータ取得
 			Int32 		rowlength = _width;
-			DataType mode = _mode;
 			Byte[] rawData = null;
 			Int32		rowheight = _height;
 			
-			switch (mode)
+			switch (_mode)
 			{		
 				case DataType.DataTypeDepth:
 				case DataType.DataTypeMotion:
@@ -802,14 +799,14 @@ namespace TOF_Simulator
 			header.distanceMode = data[6];
 			// Multi-byte fields are big-endian. For example, bytes 00 01 2C 40 give 76864.
 			header.dataSize = data[12] << 24 | data[13] << 16 | data[14] << 8| data[15];
-			header.ts.year = (ushort)((int)data[32] << 8 |(int)data[33]);
-			header.ts.month = (ushort)((int)data[34] << 8 |(int)data[35]);
-			header.ts.dayofweek = (ushort)((int)data[36] << 8 |(int)data[37]);
-			header.ts.day = (ushort)((int)data[38] << 8 |(int)data[39]);
-			header.ts.hour = (ushort)((int)data[40] << 8 |(int)data[41]);
-			header.ts.minute = (ushort)((int)data[42] << 8 |(int)data[43]);
-			header.ts.second = (ushort)((int)data[44] << 8 |(int)data[45]);
-			header.ts.msecond = (ushort)((int)data[46] << 8 |(int)data[47]);
+			header.ts.year = (ushort)(data[32] << 8 | data[33]);
+			header.ts.month = (ushort)(data[34] << 8 | data[35]);
+			header.ts.dayofweek = (ushort)(data[36] << 8 | data[37]);
+			header.ts.day = (ushort)(data[38] << 8 | data[39]);
+			header.ts.hour = (ushort)(data[40] << 8 | data[41]);
+			header.ts.minute = (ushort)(data[42] << 8 | data[43]);
+			header.ts.second = (ushort)(data[44] << 8 | data[45]);
+			header.ts.msecond = (ushort)(data[46] << 8 | data[47]);
 			// The fields are written into the header object passed in, not into _distanceHeader.
 			header.Image1.width = data[128] << 24 | data[129] << 16 | data[130] << 8 | data[131];
 			header.Image1.height = data[132] << 24 | data[133] << 16 | data[134] << 8 | data[135];
@@ -844,7 +841,7 @@ namespace TOF_Simulator
 			DownScale = DownScaleMode.DownScaleMode1; 
 			// This produces 481 rows of 640. That gives 481 * 640 = (1 + 480) * 640 bytes, so a
 			// full-size frame is stored without reallocation.
-			_distanceData = new Byte[_height + WidthMax/WidthMax, _width];
+			_distanceData = new Byte[_height + (int)_downscale, _width];
 
 			switch (_mode)
 			{
@@ -892,7 +889,7 @@ namespace TOF_Simulator
 			DownScale = DownScaleMode.DownScaleMode1; 
 			// The single-argument form sets neither _output nor _distancehead. A caller must
 			// supply them, as the copy constructor does.
-			_distanceData = new Byte[_height + WidthMax/WidthMax, _width];
+			_distanceData = new Byte[_height + (int)_downscale, _width];
 
 			// Depth, Motion and Background get three colour channels here, as in GetImage.
 			if (_mode == DataType.DataTypeDepth || _mode == DataType.DataTypeMotion || _mode == DataType.DataTypeBackground)
@@ -1047,7 +1044,7 @@ namespace TOF_Simulator
 		/// IDisposable実装
 		/// </summary>
 		//*********************************************************************
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		protected virtual void Dispose(bool disposing)
 		{
 			// No resources are held. The disposing pattern is kept so that derived classes can
 			// extend it.
