@@ -446,7 +446,7 @@ namespace TOF_Simulator.Commands
                         return Result.CommandError;
                     }
                     mode = (DownScale)value;
-                    Debug.WriteLine("GetDownScale called. mode=" + (DownScale)value);
+                    Debug.WriteLine("GetDownScale called. mode=" + mode);
                     return Result.OK;
                 }
             }
@@ -509,7 +509,7 @@ namespace TOF_Simulator.Commands
                         return Result.CommandError;
                     }
                     mode = (ExposureMode)value;
-                    Debug.WriteLine("GetExposureMode called. mode=" + (ExposureMode)value);
+                    Debug.WriteLine("GetExposureMode called. mode=" + mode);
                     return Result.OK;
                 }
             }
@@ -574,8 +574,8 @@ namespace TOF_Simulator.Commands
                     mode = (DistanceMode)value;
                     // Reads also raise ChangedDistanceMode, which keeps listeners in step with the
                     // device after a Get even when nothing changed.
-                    OnChangedDistanceModeEvent((DistanceMode)value);
-                    Debug.WriteLine("GetDistanceMode called. mode=" + (DistanceMode)value);
+                    OnChangedDistanceModeEvent(mode);
+                    Debug.WriteLine("GetDistanceMode called. mode=" + mode);
                     return Result.OK;
                 }
             }
@@ -614,8 +614,6 @@ namespace TOF_Simulator.Commands
         /// <returns></returns>
         public Result GetLuminescenceStrength(ref int strength)
         {
-            int value;
-
             CommandParam param = new CommandParam();
             String[] strArray = null;
 
@@ -634,11 +632,10 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    value = strength;
                     // 0 is outside the accepted range; the lowest valid strength is 1.
-                    if ((1 <= value) && (value <= 8000))
+                    if ((1 <= strength) && (strength <= 8000))
                     {
-                        Debug.WriteLine("GetLuminescenceStrength called. strength=" + value);
+                        Debug.WriteLine("GetLuminescenceStrength called. strength=" + strength);
                         return Result.OK;
                     }
                     else
@@ -682,8 +679,6 @@ namespace TOF_Simulator.Commands
         /// <returns></returns>
         public Result GetNearestDistance(ref int dist)
         {
-            int value;
-
             CommandParam param = new CommandParam();
             String[] strArray = null;
 
@@ -698,11 +693,10 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    value = dist;
                     // The accepted range is 0..5000 inclusive, so 0 is a valid distance here.
-                    if ((0 <= value) && (value <= 5000))
+                    if ((0 <= dist) && (dist <= 5000))
                     {
-                        Debug.WriteLine("GetNearestDistance called. dist=" + value);
+                        Debug.WriteLine("GetNearestDistance called. dist=" + dist);
                         return Result.OK;
                     }
                     else
@@ -766,7 +760,7 @@ namespace TOF_Simulator.Commands
                         return Result.CommandError;
                     }
                     mode = (Nr)value;
-                    Debug.WriteLine("GetNrMode called. mode=" + (Nr)value);
+                    Debug.WriteLine("GetNrMode called. mode=" + mode);
                     return Result.OK;
                 }
             }
@@ -820,8 +814,6 @@ namespace TOF_Simulator.Commands
         /// <returns></returns>
         public Result GetSignalThresh(int index, ref int thresh)
         {
-            int value;
-
             CommandParam param = new CommandParam();
             String[] strArray = null;
             CommandName cmdname;
@@ -848,11 +840,10 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    value = thresh;
                     // 0..4095 is the range of an unsigned 12-bit value, since 2^12 − 1 = 4095.
-                    if ((0 <= value) && (value <= 4095))
+                    if ((0 <= thresh) && (thresh <= 4095))
                     {
-                        Debug.WriteLine("GetSignalThresh called. thresh=" + value);
+                        Debug.WriteLine("GetSignalThresh called. thresh=" + thresh);
                         return Result.OK;
                     }
                     else
@@ -898,7 +889,6 @@ namespace TOF_Simulator.Commands
         {
             CommandParam param = new CommandParam();
             String[] strArray = null;
-            int value;
 
             param.Add(ParameterKey.func, CommandFunction.Get);
             param.Add(ParameterKey.cmd, CommandName.DepthOffset);
@@ -911,11 +901,10 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    value = offset;
                     // The accepted range is exactly that of a signed 16-bit value, -32768..32767.
-                    if ((-32768 <= value) && (value <= 32767))
+                    if ((-32768 <= offset) && (offset <= 32767))
                     {
-                        Debug.WriteLine("GetDepthOffset called. offset=" + value);
+                        Debug.WriteLine("GetDepthOffset called. offset=" + offset);
                         return Result.OK;
                     }
                     else
@@ -961,8 +950,6 @@ namespace TOF_Simulator.Commands
         /// <returns></returns>
         public Result GetDepthGradient(ref int gradient)
         {
-            int value;
-
             CommandParam param = new CommandParam();
             String[] strArray = null;
 
@@ -977,11 +964,10 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    value = gradient;
                     // 0..19999 covers scaled gradients from 0.0000 up to 1.9999.
-                    if ((0 <= value) && (value <= 19999))
+                    if ((0 <= gradient) && (gradient <= 19999))
                     {
-                        Debug.WriteLine("GetDepthGradient called. gradient=" + value);
+                        Debug.WriteLine("GetDepthGradient called. gradient=" + gradient);
                         return Result.OK;
                     }
                     else
@@ -1102,7 +1088,6 @@ namespace TOF_Simulator.Commands
             CommandParam param = new CommandParam();
             String[] strArray = null;
             int value;
-            bool b;
 
             param.Add(ParameterKey.func, CommandFunction.Get);
             param.Add(ParameterKey.cmd, CommandName.S0S1BgMedian);
@@ -1129,8 +1114,7 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    b = enabled;
-                    Debug.WriteLine("GetS0Median called. enabled=" + b);
+                    Debug.WriteLine("GetS0Median called. enabled=" + enabled);
                     return Result.OK;
                 }
             }
@@ -1173,7 +1157,6 @@ namespace TOF_Simulator.Commands
         {
             CommandParam param = new CommandParam();
             String[] strArray = null;
-            UInt16 value;
 
             param.Add(ParameterKey.func, CommandFunction.Get);
             param.Add(ParameterKey.cmd, CommandName.MultipathDelay);
@@ -1189,12 +1172,11 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    value = delay;
-                    if (value > 1000)
+                    if (delay > 1000)
                     {
                         return Result.CommandError;
                     }
-                    Debug.WriteLine("GetMultipathDelay called. delay=" + value);
+                    Debug.WriteLine("GetMultipathDelay called. delay=" + delay);
                     return Result.OK;
                 }
             }
@@ -1306,7 +1288,6 @@ namespace TOF_Simulator.Commands
             CommandParam param = new CommandParam();
             String[] strArray = null;
             int value;
-            bool b;
 
             param.Add(ParameterKey.func, CommandFunction.Get);
             param.Add(ParameterKey.cmd, CommandName.StandbyMode);
@@ -1333,8 +1314,7 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    b = mode;
-                    Debug.WriteLine("GetStandbyMode called. enabled=" + b);
+                    Debug.WriteLine("GetStandbyMode called. enabled=" + mode);
                     return Result.OK;
                 }
             }
@@ -1405,7 +1385,6 @@ namespace TOF_Simulator.Commands
         {
             CommandParam param = new CommandParam();
             String[] strArray = null;
-            int value1;
 
             param.Add(ParameterKey.func, CommandFunction.Get);
             param.Add(ParameterKey.cmd, CommandName.FrameRateParam);
@@ -1418,11 +1397,10 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    value1 = value;
                     // The accepted range is 0..32 inclusive.
-                    if ((0 <= value1) && (value1 <= 32))
+                    if ((0 <= value) && (value <= 32))
                     {
-                        Debug.WriteLine("GetFrameRate called. value=" + value1);
+                        Debug.WriteLine("GetFrameRate called. value=" + value);
                         return Result.OK;
                     }
                     else
@@ -1468,7 +1446,6 @@ namespace TOF_Simulator.Commands
         {
             CommandParam param = new CommandParam();
             String[] strArray = null;
-            int value;
 
             param.Add(ParameterKey.func, CommandFunction.Get);
             param.Add(ParameterKey.cmd, CommandName.VGain);
@@ -1481,11 +1458,10 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    value = vgain;
                     // 0..15 is the range of an unsigned 4-bit value.
-                    if ((0 <= value) && (value <= 15))
+                    if ((0 <= vgain) && (vgain <= 15))
                     {
-                        Debug.WriteLine("GetVGain called. vgain=" + value);
+                        Debug.WriteLine("GetVGain called. vgain=" + vgain);
                         return Result.OK;
                     }
                     else
@@ -1520,8 +1496,7 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    byte ret = status;
-                    Debug.WriteLine("GetStatus called. status=" + ret);
+                    Debug.WriteLine("GetStatus called. status=" + status);
                     return Result.OK;
                 }
             }
@@ -1869,8 +1844,8 @@ namespace TOF_Simulator.Commands
                     mode = (OutputMode)value;
                     // Reads also raise ChangedOutputMode, so listeners follow the device state
                     // after a Get.
-                    OnChangedOutputModeEvent((OutputMode)value);
-                    Debug.WriteLine("GetOutputMode called. mode=" + (OutputMode)value);
+                    OnChangedOutputModeEvent(mode);
+                    Debug.WriteLine("GetOutputMode called. mode=" + mode);
                     return Result.OK;
                 }
             }
@@ -1934,8 +1909,8 @@ namespace TOF_Simulator.Commands
                     type = (DataType)value;
                     // Reads also raise ChangedDataType1, which keeps listeners in step after a
                     // Get.
-                    OnChangedDataType1Event((DataType)value);
-                    Debug.WriteLine("GetDataType1 called. type=" + (DataType)value);
+                    OnChangedDataType1Event(type);
+                    Debug.WriteLine("GetDataType1 called. type=" + type);
                     return Result.OK;
                 }
             }
@@ -1998,8 +1973,8 @@ namespace TOF_Simulator.Commands
                     type = (DataType)value;
                     // Reads also raise ChangedDataType2, which keeps listeners in step after a
                     // Get.
-                    OnChangedDataType2Event((DataType)value);
-                    Debug.WriteLine("GetDataType2 called. type=" + (DataType)value);
+                    OnChangedDataType2Event(type);
+                    Debug.WriteLine("GetDataType2 called. type=" + type);
                     return Result.OK;
                 }
             }
@@ -2067,7 +2042,6 @@ namespace TOF_Simulator.Commands
         {
             CommandParam param = new CommandParam();
             String[] strArray = null;
-            int value;
 
             param.Add(ParameterKey.func, CommandFunction.Get);
             param.Add(ParameterKey.cmd, CommandName.S_NrLevel);
@@ -2080,11 +2054,10 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    value = level;
                     // The accepted range is 1..8, so 0 is rejected.
-                    if ((1 <= value) && (value <= 8))
+                    if ((1 <= level) && (level <= 8))
                     {
-                        Debug.WriteLine("GetNrLevel called. level=" + value);
+                        Debug.WriteLine("GetNrLevel called. level=" + level);
                         return Result.OK;
                     }
                     else
@@ -2130,7 +2103,6 @@ namespace TOF_Simulator.Commands
         {
             CommandParam param = new CommandParam();
             String[] strArray = null;
-            int value1;
 
             param.Add(ParameterKey.func, CommandFunction.Get);
             param.Add(ParameterKey.cmd, CommandName.S_BgUpdateInterval);
@@ -2143,11 +2115,10 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    value1 = value;
                     // The accepted range is 1..8 inclusive.
-                    if ((1 <= value1) && (value1 <= 8))
+                    if ((1 <= value) && (value <= 8))
                     {
-                        Debug.WriteLine("GetBgUpdateInterval called. value=" + value1);
+                        Debug.WriteLine("GetBgUpdateInterval called. value=" + value);
                         return Result.OK;
                     }
                     else
@@ -2218,7 +2189,6 @@ namespace TOF_Simulator.Commands
         {
             CommandParam param = new CommandParam();
             String[] strArray = null;
-            int value1;
 
             param.Add(ParameterKey.func, CommandFunction.Get);
             param.Add(ParameterKey.cmd, CommandName.S_BgUpdateQuantity);
@@ -2231,11 +2201,10 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    value1 = value;
                     // The accepted range is 1..11 inclusive.
-                    if ((1 <= value1) && (value1 <= 11))
+                    if ((1 <= value) && (value <= 11))
                     {
-                        Debug.WriteLine("GetBgUpdateQuantity called. value=" + value1);
+                        Debug.WriteLine("GetBgUpdateQuantity called. value=" + value);
                         return Result.OK;
                     }
                     else
@@ -2281,7 +2250,6 @@ namespace TOF_Simulator.Commands
         {
             CommandParam param = new CommandParam();
             String[] strArray = null;
-            int value1;
 
             param.Add(ParameterKey.func, CommandFunction.Get);
             param.Add(ParameterKey.cmd, CommandName.S_MoveDetectParam);
@@ -2294,11 +2262,10 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    value1 = value;
                     // The accepted range is 1..5 inclusive.
-                    if ((1 <= value1) && (value1 <= 5))
+                    if ((1 <= value) && (value <= 5))
                     {
-                        Debug.WriteLine("GetMoveDetectParam called. value=" + value1);
+                        Debug.WriteLine("GetMoveDetectParam called. value=" + value);
                         return Result.OK;
                     }
                     else
@@ -2344,7 +2311,6 @@ namespace TOF_Simulator.Commands
         {
             CommandParam param = new CommandParam();
             String[] strArray = null;
-            int value1;
 
             param.Add(ParameterKey.func, CommandFunction.Get);
             param.Add(ParameterKey.cmd, CommandName.LongExposureMode);
@@ -2357,11 +2323,10 @@ namespace TOF_Simulator.Commands
                     {
                         return Result.CommandError;
                     }
-                    value1 = value;
                     // Only 0 and 1 are accepted.
-                    if ((0 <= value1) && (value1 <= 1))
+                    if ((0 <= value) && (value <= 1))
                     {
-                        Debug.WriteLine("GetFrameRate called. value=" + value1);
+                        Debug.WriteLine("GetFrameRate called. value=" + value);
                         return Result.OK;
                     }
                     else
@@ -2440,7 +2405,6 @@ namespace TOF_Simulator.Commands
         private Result InnerRun()
         {
             Result ret = Result.OK;
-            Result err;
             try
             {
                 // With no RunDelegate attached, nothing is started and OK is returned, so Run then
@@ -2457,8 +2421,7 @@ namespace TOF_Simulator.Commands
                 // Any exception thrown by the delegate is turned into ConnectError instead of
                 // reaching the caller. This applies both to Run and to the restart in
                 // _httpIf_AfterExecute.
-                err = Result.ConnectError;
-                return err;
+                return Result.ConnectError;
             }
 
             return ret;
